@@ -9,10 +9,10 @@ using UnityEngine;
 /// motion back to the rigidbody.
 /// </summary>
 public class Colectivo : MonoBehaviour {
-    private GameManager GameManagerInstance;
+    protected GameManager GameManagerInstance;
 
     
-    private Rigidbody rb;
+    protected Rigidbody rb;
     private Vector3 startPosicion;
     private Vector3 endPosicion;
     private Quaternion startRotation;
@@ -24,10 +24,10 @@ public class Colectivo : MonoBehaviour {
     private StreetInfo lastInfoStreet;
 
     private float moveSpeed = 5f;
-    private float step = 2f;
-    private float ELIJE_MEJOR_CAMINO = 3f;
+    protected float step = 2f;
+    protected float ELIJE_MEJOR_CAMINO = 3f;
 
-    private float VELOCIDAD_COLECTIVO = 6f;
+    protected float VELOCIDAD_COLECTIVO = 6f;
 
     void Awake()
     {
@@ -47,7 +47,7 @@ public class Colectivo : MonoBehaviour {
 
     }
 
-    void Update() {
+    protected void Update() {
 
         // After game over the bus is stopped and no further turns are decided.
         if(GameManagerInstance.GameOver)

@@ -52,8 +52,7 @@ public class LevelButton : MonoBehaviour {
 			return;
 
 		RaycastHit hit;
-		// The ray is built from the mouse position, not from pos.
-		Ray ray = menuCamera.ScreenPointToRay(Input.mousePosition);
+		Ray ray = menuCamera.ScreenPointToRay(pos);
 		
 		if ( Physics.Raycast(ray, out hit) ) {
 			if(hit.collider.gameObject == gameObject)
