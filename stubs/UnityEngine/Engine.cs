@@ -198,7 +198,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -207,7 +207,7 @@ namespace UnityEngine
         public Vector2 deltaPosition { get; set; }
     }
 
-    public enum KeyCode { None, Space, Tab, Escape, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { Space, Tab, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     /// <summary>Input as the stand-in player or a test sets it for the coming frame; it is reset after the frame.</summary>
     public static class Input

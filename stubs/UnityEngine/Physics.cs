@@ -43,7 +43,6 @@ namespace UnityEngine
     {
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
 
         internal Collision(Collider other) { collider = other; }
     }
