@@ -175,9 +175,18 @@ namespace UnityEngine
             if (Step(r)) routines.Add(r);
         }
 
+        /// <summary>Runs the coroutine to its next yield; as in Unity, an exception is logged and ends it.</summary>
         static bool Step(Routine r)
         {
-            if (!r.body.MoveNext()) return false;
+            try
+            {
+                if (!r.body.MoveNext()) return false;
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+                return false;
+            }
             r.frame = Time.frameCount;
             r.wakeAt = r.body.Current is WaitForSeconds w ? Time.time + w.seconds : 0;
             return true;
