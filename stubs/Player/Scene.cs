@@ -191,6 +191,7 @@ public static class Scene
         gm.Coin = Pickup("coin", typeof(Coin), "animacion_coin_disappear", null, "EndCoinDisappear");
         gm.streetLight = Asset("farola").transform;
         gm.LevelButton = Engine.Prefab(Button3d("LevelButton", 1, null, Vector3.zero, null)).gameObject;
+        gm.LevelButton.GetComponent<MeshRenderer>().material = new Material("bloqueado");
     }
 
     static GameObject Obj(string name, Transform parent, params Type[] types)
@@ -231,7 +232,7 @@ public static class Scene
         if (parent == null || parent.GetComponent<RectTransform>() == null) go.transform.localPosition = pos;
         else go.transform.position = pos;
         go.GetComponent<BoxCollider>().size = new Vector3(0.2f, 1.5f, 1.5f);
-        go.GetComponent<MeshRenderer>().material = new Material(level == 1 ? "bloqueado" : name);
+        go.GetComponent<MeshRenderer>().material = new Material(name);
         go.GetComponent<Animator>().clips = new List<AnimationClip> {
             Clip("ButtonExitAnimation", 0.5f, "EndButtonRotation"),
             Clip("animation_button_start", 0.5f, "EndButtonStartAnimation") };

@@ -43,7 +43,7 @@ namespace UnityEngine
         /// <summary>Marks an object as an asset: outside the scene, never found, updated or hit, only cloned.</summary>
         public static T Prefab<T>(T obj) where T : Object
         {
-            (obj as GameObject ?? ((Component)(Object)obj).gameObject).asset = true;
+            GameObjectOf(obj).asset = true;
             return obj;
         }
 
@@ -89,11 +89,13 @@ namespace UnityEngine
                 c.destroyed = true;
                 return;
             }
-            var go = o as GameObject ?? ((Component)o).gameObject;
+            GameObject go = GameObjectOf(o);
             if (go.destroyed) return;
             go.transform.SetParent(null, false);
             KillTree(go);
         }
+
+        static GameObject GameObjectOf(Object o) => o as GameObject ?? ((Component)o).gameObject;
 
         static void KillTree(GameObject go)
         {
@@ -105,7 +107,7 @@ namespace UnityEngine
 
         internal static T Clone<T>(T original, Transform parent, (Vector3 pos, Quaternion rot)? at) where T : Object
         {
-            var src = original as GameObject ?? ((Component)(Object)original).gameObject;
+            GameObject src = GameObjectOf(original);
             GameObject copy = CopyTree(src);
             copy.name = src.name + "(Clone)";
             copy.transform.SetParent(parent, false);

@@ -77,14 +77,14 @@ namespace UnityEngine
             foreach (Rigidbody rb in Engine.All<Rigidbody>())
                 rb.transform.position += rb.velocity * dt;
 
-            var all = Engine.All<Collider>().Select(c => (c, b: c.bounds)).ToArray();
+            var all = Engine.All<Collider>().Select(c => (c, b: c.bounds, rb: c.GetComponent<Rigidbody>() is not null)).ToArray();
             var now = new HashSet<(Collider, Collider)>();
-            foreach (var a in all.Where(x => x.c.GetComponent<Rigidbody>() is not null))
+            foreach (var a in all.Where(x => x.rb))
             {
                 foreach (var b in all)
                 {
                     if (b.c == a.c || b.c.gameObject == a.c.gameObject || !a.b.Intersects(b.b)) continue;
-                    var pair = b.c.GetComponent<Rigidbody>() is not null && b.c.GetHashCode() < a.c.GetHashCode() ? (b.c, a.c) : (a.c, b.c);
+                    var pair = b.rb && b.c.GetHashCode() < a.c.GetHashCode() ? (b.c, a.c) : (a.c, b.c);
                     if (!now.Add(pair) || contacts.Contains(pair)) continue;
                     if (a.c.isTrigger || b.c.isTrigger)
                     {
