@@ -44,14 +44,11 @@ public static class Scene
         Button3d("ButtonRetry", -1, buttonsEnd.transform, new Vector3(1.5f, -1f, 4f), carCamera);
         Button3d("ButtonMenu", 0, buttonsEnd.transform, new Vector3(-1.5f, -1f, 4f), carCamera);
 
-        var selectCarCamera = Obj("SelectCarCamera", null, typeof(Camera)).GetComponent<Camera>();
+        var selectCarCamera = Obj("SelectCarCamera", null, typeof(Camera), typeof(CameraLookat)).GetComponent<Camera>();
         selectCarCamera.transform.position = new Vector3(0, 51, -6);
         var carMenu3d = Obj("CarMenu3d", Obj("CarStage", null).transform);
         carMenu3d.transform.parent.position = new Vector3(0, 50, 0);
-        var lookat = Obj("ShowroomCamera", null, typeof(Camera), typeof(CameraLookat));
-        lookat.GetComponent<Camera>().enabled = false;
-        lookat.transform.position = new Vector3(4, 53, -4);
-        lookat.GetComponent<CameraLookat>().target = carMenu3d.transform.parent;
+        selectCarCamera.GetComponent<CameraLookat>().target = carMenu3d.transform.parent;
 
         // The canvas: positions are screen pixels
         canvas = Obj("Canvas", null, typeof(Canvas)).transform;

@@ -295,18 +295,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CarCameraFollowsTheCarAndShowroomCameraFacesItsTarget()
+        public void CarCameraFollowsTheCarAndSelectCarCameraFacesTheStage()
         {
             StartSaved();
+            Player.Tap("ButtonSelectCar");
+            Player.Wait(Player.FrameTime);
+            Assert.True(Gm.SelectCarCamera.enabled);
+            Transform stageCam = Gm.SelectCarCamera.transform;
+            Vector3 toStage = (GameObject.Find("CarStage").transform.position - stageCam.position).normalized;
+            Assert.True((stageCam.rotation * Vector3.forward - toStage).magnitude < 0.01f);
+            Player.Tap("ButtonBack");
             Play(1);
             Player.Wait(0.5f);
             Transform cam = Gm.CarCamera.transform;
             Assert.True((cam.position - Car.transform.position - new Vector3(0, 12, -10)).magnitude < 0.3f);
             Vector3 toCar = (Car.transform.position - cam.position).normalized;
             Assert.True((cam.rotation * Vector3.forward - toCar).magnitude < 0.01f);
-            Transform showroom = GameObject.Find("ShowroomCamera").transform;
-            Vector3 toStage = (GameObject.Find("CarStage").transform.position - showroom.position).normalized;
-            Assert.True((showroom.rotation * Vector3.forward - toStage).magnitude < 0.01f);
         }
     }
 }
