@@ -326,6 +326,14 @@ public class GameManager : MonoBehaviour {
 		CarCamera.enabled = false;
 		MenuCamera.enabled = false;
 
+		if( ObjectsCars != null )
+		{
+			foreach( GameObject car in ObjectsCars )
+			{
+				Destroy( car );
+			}
+		}
+
 		ObjectsCars = new List<GameObject>();
 
 		for( int i = 0; i < Cars.Length; i++ )
@@ -810,6 +818,7 @@ public class GameManager : MonoBehaviour {
 
 		OilAmmount = 100.0f;
 		OilMax = 200.0f;
+		oldStreet = null;
 
 		mapDim = new Rect( 0f, 0f, 0f, 0f );
 
@@ -1419,6 +1428,7 @@ public class GameManager : MonoBehaviour {
 			while( !loadingMap.isDone )
 			{}
 			string map = loadingMap.text;
+			loadingMap.Dispose();
 
 			// Only '\n' is used as the separator, so a trailing '\r' stays on each line and is
 			// copied into the map as a cell value.

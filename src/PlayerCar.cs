@@ -125,11 +125,12 @@ public class PlayerCar : MonoBehaviour {
 		{
 			cantidadNitros--;
 			particlesNitro.Play ();
-			// Nitro scales both the target speed and the current velocity by 1.5, so 12 becomes 18
-			// until the timer runs out and Update resets it.
+			// Nitro scales the target speed, the current velocity and the velocity a turn ends with
+			// by 1.5, so 12 becomes 18 until the timer runs out and Update resets it.
 			VELOCIDAD_AUTO_PLAYER = VELOCIDAD_AUTO_PLAYER * 1.5f;
 			tiempoNitro = TIEMPO_NITRO;
 			rb.velocity = rb.velocity * 1.5f;
+			newVelocity = newVelocity * 1.5f;
 			UpdateNitroTextAndButton();
 
 			PlaySound (7);
@@ -237,6 +238,7 @@ public class PlayerCar : MonoBehaviour {
 			{
 				VELOCIDAD_AUTO_PLAYER = VELOCIDAD_AUTO_PLAYER_INICIAL;
 				rb.velocity = rb.velocity.normalized * VELOCIDAD_AUTO_PLAYER;
+				newVelocity = newVelocity.normalized * VELOCIDAD_AUTO_PLAYER;
 				particlesNitro.Stop();
 				
 			}

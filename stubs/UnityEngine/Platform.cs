@@ -18,7 +18,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads a file path or file:// url at once.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -27,6 +27,9 @@ namespace UnityEngine
 
         public bool isDone => true;
         public string text { get; }
+
+        /// <summary>Nothing to release: the file was read whole.</summary>
+        public void Dispose() { }
     }
 
     /// <summary>Saved key-values, kept in one file in Folder (the user's local data folder unless set).</summary>

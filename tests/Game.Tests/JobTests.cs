@@ -83,6 +83,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NitroPressedOrRunningOutDuringATurnSetsTheSpeedTheTurnEndsWith()
+        {
+            StartSaved();
+            Play(4);
+            Player.Key(KeyCode.RightArrow);
+            while (Speed(Car) > 0) Player.Wait(Player.FrameTime);
+            Player.Key(KeyCode.Tab);
+            Player.Wait(0.3f);
+            Assert.Equal(18f, Speed(Car), 1);
+            Player.Key(KeyCode.DownArrow);
+            Player.Wait(1.47f);
+            Player.Key(KeyCode.Tab);
+            Player.Wait(1.2f); // this nitro ran out while the car turned down
+            Assert.Equal(180f, Heading(Car), 1);
+            Assert.Equal(12f, Speed(Car), 1);
+        }
+
+        [Fact]
         public void SmokeSlowsThePoliceBehindForASecond()
         {
             StartSaved();
