@@ -137,25 +137,25 @@ public class Colectivo : MonoBehaviour {
                 if(posPlayer.z < currentPosicion.z && dir == Direccion.Abajo && Math.Abs(posPlayer.z - currentPosicion.z) > minDistancia)
                 {
                     direccion = dir;
-                    minDistancia = (float)Math.Abs(posPlayer.z - currentPosicion.z);
+                    minDistancia = Math.Abs(posPlayer.z - currentPosicion.z);
                 }
 
                 if(posPlayer.z > currentPosicion.z && dir == Direccion.Arriba && Math.Abs(posPlayer.z - currentPosicion.z) > minDistancia)
                 {
                     direccion = dir;
-                    minDistancia = (float)Math.Abs(posPlayer.z - currentPosicion.z);
+                    minDistancia = Math.Abs(posPlayer.z - currentPosicion.z);
                 }
 
                 if(posPlayer.x < currentPosicion.x && dir == Direccion.Izquierda && Math.Abs(posPlayer.x - currentPosicion.x) > minDistancia)
                 {
                     direccion = dir;
-                    minDistancia = (float)Math.Abs(posPlayer.x - currentPosicion.x);
+                    minDistancia = Math.Abs(posPlayer.x - currentPosicion.x);
                 }
 
                 if(posPlayer.x > currentPosicion.x && dir == Direccion.Derecha && Math.Abs(posPlayer.x - currentPosicion.x) > minDistancia)
                 {
                     direccion = dir;
-                    minDistancia = (float)Math.Abs(posPlayer.x - currentPosicion.x);
+                    minDistancia = Math.Abs(posPlayer.x - currentPosicion.x);
                 }
             }
 
@@ -168,7 +168,7 @@ public class Colectivo : MonoBehaviour {
                 // Convert.ToInt32 rounds to the nearest integer. With 3 options, a draw in [0,2]
                 // gives index 1 about half the time and 0 or 2 a quarter each.
                 int index = Convert.ToInt32(UnityEngine.Random.Range(0, Mathf.Round(caminosPosibles.Count - 1)));
-                direccion = caminosPosibles.ToArray()[index];
+                direccion = caminosPosibles[index];
             }
 
 

@@ -6,7 +6,7 @@ public class FlagBalloon : MonoBehaviour {
         // Looked up by name in Awake, so a scene object named "GameManager" carrying that
         // component must exist.
         GameObject gameManager =  GameObject.Find("GameManager");
-        GameManagerInstance = (GameManager)gameManager.GetComponent(typeof(GameManager));
+        GameManagerInstance = gameManager.GetComponent<GameManager>();
     }
     // Use this for initialization
     void Start () {

@@ -614,7 +614,7 @@ public class GameManager : MonoBehaviour {
 		// This rebuilds the ten level buttons in two rows of five, spaced 2 units apart along z.
 		for( int i = 0; i < 10; i++ )
 		{
-			GameObject go = (GameObject) Instantiate( LevelButton, LevelParent );
+			GameObject go = Instantiate( LevelButton, LevelParent );
 
 			if( i < 5 )
 			{
@@ -653,7 +653,7 @@ public class GameManager : MonoBehaviour {
 
 		for( int i = 0; i < 10; i++ )
 		{
-			GameObject go = (GameObject) Instantiate( LevelButton, LevelParent );
+			GameObject go = Instantiate( LevelButton, LevelParent );
 
 			if( i < 5 )
 			{
@@ -927,7 +927,7 @@ public class GameManager : MonoBehaviour {
 
 	IEnumerator StartMenuCoroutine()
 	{
-		Transform canvasFade = Instantiate( canvasFadePrefab, Vector3.zero, Quaternion.identity ) as Transform;
+		Transform canvasFade = Instantiate( canvasFadePrefab, Vector3.zero, Quaternion.identity );
 		CanvasGroup canvasGroup = canvasFade.GetComponent<CanvasGroup>();
 
 		// This fades to opaque over about 1 second, rebuilds while the screen is hidden, and then
@@ -951,7 +951,7 @@ public class GameManager : MonoBehaviour {
 
 	IEnumerator StartLevelCoroutine( int level )
 	{
-		Transform canvasFade = Instantiate( canvasFadePrefab, Vector3.zero, Quaternion.identity ) as Transform;
+		Transform canvasFade = Instantiate( canvasFadePrefab, Vector3.zero, Quaternion.identity );
 		CanvasGroup canvasGroup = canvasFade.GetComponent<CanvasGroup>();
 
 		while( canvasGroup.alpha < 1 )
@@ -992,7 +992,7 @@ public class GameManager : MonoBehaviour {
 
 	IEnumerator StartGameCoroutine()
 	{
-		Transform canvasFade = Instantiate( canvasFadePrefab, Vector3.zero, Quaternion.identity ) as Transform;
+		Transform canvasFade = Instantiate( canvasFadePrefab, Vector3.zero, Quaternion.identity );
 		CanvasGroup canvasGroup = canvasFade.GetComponent<CanvasGroup>();
 
 		while( canvasGroup.alpha < 1 )
@@ -1136,7 +1136,7 @@ public class GameManager : MonoBehaviour {
 							// destroyed 20 units past its end marker, then respawns on the next
 							// frame.
 							Vector3 trenIniPos = new Vector3( posIniTren01.x - 10.0f, posIniTren01.y + 0.28f, posIniTren01.z );
-							tren01 = (Transform) Instantiate( trenPrefab01, trenIniPos, Quaternion.Euler( 0, 90.0f, 0 ) );
+							tren01 = Instantiate( trenPrefab01, trenIniPos, Quaternion.Euler( 0, 90.0f, 0 ) );
 							tren01.SetParent( GameObjectCityParent );
 
 							Rigidbody rb = tren01.GetComponent<Rigidbody>();
@@ -1156,7 +1156,7 @@ public class GameManager : MonoBehaviour {
 							// Train 2 spawns 20 units to the +x side of its start marker and
 							// drives -x. This assumes the '[' end marker lies to the left of '<'.
 							Vector3 trenFinPos = new Vector3( posIniTren02.x + 20.0f, posIniTren02.y + 0.28f, posIniTren02.z );
-							tren02 = (Transform) Instantiate( trenPrefab02, trenFinPos, Quaternion.Euler( 0, 90.0f, 0 ) );
+							tren02 = Instantiate( trenPrefab02, trenFinPos, Quaternion.Euler( 0, 90.0f, 0 ) );
 							tren02.SetParent( GameObjectCityParent );
 
 							Rigidbody rb = tren02.GetComponent<Rigidbody>();
@@ -1579,13 +1579,13 @@ public class GameManager : MonoBehaviour {
 					if( par == 0 )
 					{
 						Vector3 posFarola = new Vector3( newPos.x - 1.7f, newPos.y, newPos.z );
-						Transform farola = (Transform) Instantiate( streetLight, posFarola, Quaternion.Euler( 0f, 0.0f, 0.0f ) );
+						Transform farola = Instantiate( streetLight, posFarola, Quaternion.Euler( 0f, 0.0f, 0.0f ) );
 						farola.SetParent( GameObjectCityParent );
 					}
 					else
 					{
 						Vector3 posFarola = new Vector3( newPos.x + 1.7f, newPos.y, newPos.z );
-						Transform farola = (Transform) Instantiate( streetLight, posFarola, Quaternion.Euler( 0f, 180.0f, 0.0f ) );
+						Transform farola = Instantiate( streetLight, posFarola, Quaternion.Euler( 0f, 180.0f, 0.0f ) );
 						farola.SetParent( GameObjectCityParent );
 					}
 				}
@@ -1804,7 +1804,7 @@ public class GameManager : MonoBehaviour {
 								for( int anchoSprite = 0; anchoSprite < longitudSprite; anchoSprite ++ )
 								{
 									newPos = new Vector3( 1000f + ( xIndex + anchoSprite ) * 3.815f, 0.01f, 1000f - ( yIndex + altoSprite ) * 3.815f );
-									t = (Transform) Instantiate( Builds[ 0 ], newPos, Quaternion.Euler( 0f, 0f, 0f ) );
+									t = Instantiate( Builds[ 0 ], newPos, Quaternion.Euler( 0f, 0f, 0f ) );
 									t.gameObject.name = String.Format( "{0},{1}", yIndex, xIndex );
 									t.SetParent( GameObjectCityParent );
 								}

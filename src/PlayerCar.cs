@@ -423,14 +423,14 @@ public class PlayerCar : MonoBehaviour {
 		
 			PlaySound(0);
 			// Each pickup expects its visual as child 0 with an Animator holding the named clip.
-			Transform t = (Transform)other.gameObject.transform.GetChild(0);
+			Transform t = other.gameObject.transform.GetChild(0);
 			t.GetComponent<Animator>().Play("animation_balloon_disapear");
 		}
 	
 		if( other.gameObject.name.Contains("surtidor") ) {
 			
 			PlaySound(0);
-			Transform t = (Transform)other.gameObject.transform.GetChild(0);
+			Transform t = other.gameObject.transform.GetChild(0);
 			t.GetComponent<Animator>().Play("animation_fuel_disappear");
 			
 		}
@@ -438,7 +438,7 @@ public class PlayerCar : MonoBehaviour {
 		if( other.gameObject.name.Contains("nitro") ) {
 			
 			PlaySound(0);
-			Transform t = (Transform)other.gameObject.transform.GetChild(0);
+			Transform t = other.gameObject.transform.GetChild(0);
 			t.GetComponent<Animator>().Play("animacion_nitro_disappear");
 			
 		}
@@ -447,7 +447,7 @@ public class PlayerCar : MonoBehaviour {
 		if( other.gameObject.name.Contains("coin") ) {
 			
 			PlaySound(5);
-			Transform t = (Transform)other.gameObject.transform.GetChild(0);
+			Transform t = other.gameObject.transform.GetChild(0);
 			t.GetComponent<Animator>().Play("animacion_coin_disappear");
 			t.SendMessage("setCoin",other.gameObject);
 		}
