@@ -64,8 +64,6 @@ public class Colectivo : MonoBehaviour {
         // Street lookups sample a point 10 units above the bus, not the bus position itself.
         currentPosicion.y += 10;
 
-        Quaternion currentRotation = transform.rotation;
-
 
         // A step of 1 or less means a turn is in progress; 2 means driving straight. At moveSpeed
         // 3 a turn takes about 1/3 s, and at 1.5 (a reversal) about 2/3 s.
@@ -196,7 +194,7 @@ public class Colectivo : MonoBehaviour {
 
                     // Velocity stays zero while the lerp moves the bus; newVelocity is applied
                     // once step reaches 1.
-                    rb.velocity = new Vector3(0, 0, 0);;
+                    rb.velocity = new Vector3(0, 0, 0);
                     newVelocity = new Vector3(0, 0, VELOCIDAD_COLECTIVO);
                     step = 0;
 
@@ -225,7 +223,7 @@ public class Colectivo : MonoBehaviour {
                     endRotation = Quaternion.Euler(0, 180, 0);
                     endPosicion = new Vector3(turnPosX, startPosicion.y, startPosicion.z - 2);
 
-                    rb.velocity = new Vector3(0, 0, 0);;
+                    rb.velocity = new Vector3(0, 0, 0);
                     newVelocity = new Vector3(0, 0, -VELOCIDAD_COLECTIVO);
                     step = 0;
 
@@ -254,7 +252,7 @@ public class Colectivo : MonoBehaviour {
                     endRotation = Quaternion.Euler(0, -90, 0);
                     endPosicion = new Vector3(startPosicion.x - 2, startPosicion.y, turnPosZ);
 
-                    rb.velocity = new Vector3(0, 0, 0);;
+                    rb.velocity = new Vector3(0, 0, 0);
                     newVelocity = new Vector3(-VELOCIDAD_COLECTIVO, 0, 0);
                     step = 0;
 
@@ -282,7 +280,7 @@ public class Colectivo : MonoBehaviour {
                     endRotation = Quaternion.Euler(0, 90, 0);
                     endPosicion = new Vector3(startPosicion.x + 2, startPosicion.y, turnPosZ);
 
-                    rb.velocity = new Vector3(0, 0, 0);;
+                    rb.velocity = new Vector3(0, 0, 0);
                     newVelocity = new Vector3(VELOCIDAD_COLECTIVO, 0, 0);
                     step = 0;
                     

@@ -687,7 +687,6 @@ public class GameManager : MonoBehaviour {
 
 				if( i == 9 )
 				{
-					m1 = go.GetComponent<MeshRenderer>();
 					m1.material = ButtonsMat[ 10 ];
 				}
 			}
@@ -1054,11 +1053,11 @@ public class GameManager : MonoBehaviour {
 				// Any fail with fuel left shows an empty cause.
 				if( OilAmmount < 1f )
 				{
-					txt.text = String.Format( "Out of fuel" );
+					txt.text = "Out of fuel";
 				}
 				else
 				{
-					txt.text = String.Format( "" );
+					txt.text = String.Empty;
 				}
 			}
 
@@ -1538,28 +1537,24 @@ public class GameManager : MonoBehaviour {
 					if( charMap[ yIndexArriba ][ xIndex ] == ' ' ||
 						charMap[ yIndexArriba ][ xIndex ] == '=' )
 					{
-						newPos = newPos + new Vector3( 0f, 0f, 0f );
 						thingToBuild = Instantiate( intersectionRoad, newPos, Quaternion.Euler( -90.0f, 0.0f, 0.0f ) );
 					}
 					// Dirijo hacia abajo
 					else if( charMap[ yIndexAbajo ][ xIndex ] == ' ' ||
 						charMap[ yIndexAbajo ][ xIndex ] == '=' )
 					{
-						newPos = newPos + new Vector3( 0f, 0f, 0f );
 						thingToBuild = Instantiate( intersectionRoad, newPos, Quaternion.Euler( -90.0f, 0.0f, 180.0f ) );
 					}
 					// Dirijo hacia izquierda
 					else if( charMap[ yIndex ][ xIndexIzquierda ] == ' ' ||
 						charMap[ yIndex ][ xIndexIzquierda ] == '|' )
 					{
-						newPos = newPos + new Vector3( 0f, 0f, 0f );
 						thingToBuild = Instantiate( intersectionRoad, newPos, Quaternion.Euler( -90.0f, 0.0f, -90.0f ) );
 					}
 					// Dirijo hacia derecha
 					else if( charMap[ yIndex ][ xIndexDerecha ] == ' ' ||
 						charMap[ yIndex ][ xIndexDerecha ] == '|' )
 					{
-						newPos = newPos + new Vector3( 0f, 0f, 0f );
 						thingToBuild = Instantiate( intersectionRoad, newPos, Quaternion.Euler( -90.0f, 0.0f, 90.0f ) );
 					}
 					else
@@ -1775,9 +1770,8 @@ public class GameManager : MonoBehaviour {
 							// not fitting, and the tag is skipped.
 							cadena += charMap[ yIndex ][ xIndex + j ];
 						}
-						catch( Exception e )
+						catch
 						{
-							e.ToString();
 							longError = true;
 							break;
 						}

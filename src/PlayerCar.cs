@@ -262,7 +262,6 @@ public class PlayerCar : MonoBehaviour {
 			// The position sent to the turn checks and to GameManager is raised 10 units above the
 			// car.
 			position.y += 10;
-			Quaternion rotation = transform.rotation;
 			// A step of 1 or less means a turn is in progress; 2 means driving straight and ready
 			// for input.
 			if( step <= 1 )//comienza giro

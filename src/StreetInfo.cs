@@ -9,13 +9,13 @@ public class StreetInfo
 	public char Left { get; set; }
 	public char Right { get; set; }
 
-	private bool canGoToRight() { return Right != ' ' && true; }
-	private bool canGoToLeft() { return Left != ' ' && true; }
+	private bool canGoToRight() { return Right != ' '; }
+	private bool canGoToLeft() { return Left != ' '; }
 	/// <summary>
 	/// Vertical moves also treat '=' as blocked; sideways moves block only on a space.
 	/// </summary>
-	private bool canGoToUp() { return Above != ' ' && Above != '=' && true; }
-	private bool canGoToDown() { return Below != ' ' && Below != '=' && true; }
+	private bool canGoToUp() { return Above != ' ' && Above != '='; }
+	private bool canGoToDown() { return Below != ' ' && Below != '='; }
 
 	internal List<Direccion> GetCaminosPosibles(Direccion currentDireccion)
 	{
