@@ -22,12 +22,12 @@ public class FlagBalloon : MonoBehaviour {
     /// </summary>
     public void StartBallonDisappear(int i)
     {
-        GameManagerInstance.DeleteCheckPoint(gameObject.transform.parent.transform);
+        GameManagerInstance.DeleteCheckPoint(transform.parent);
     }
 
     public void EndBallonDisappear(int i)
     { 
         // Destroys the parent object, not just the balloon.
-        Object.Destroy(gameObject.transform.parent.gameObject.transform.gameObject); 
+        Object.Destroy(transform.parent.gameObject); 
     }
 }

@@ -498,7 +498,7 @@ public class GameManager : MonoBehaviour {
 			DisableSounds();
 		}
 
-		if( controlType == 1 )
+		if( controlType == ControlType.Joystick )
 		{
 			ModoJoystick();
 		}
@@ -549,7 +549,7 @@ public class GameManager : MonoBehaviour {
 
 	void ModoJoystick()
 	{
-		controlType = 1;
+		controlType = ControlType.Joystick;
 		PlayerPrefs.SetInt( "controlType", controlType );
 		PlayerPrefs.Save();
 
@@ -569,7 +569,7 @@ public class GameManager : MonoBehaviour {
 
 	void ModoJoystickFirst()
 	{
-		controlType = 1;
+		controlType = ControlType.Joystick;
 		PlayerPrefs.SetInt( "controlType", controlType );
 		PlayerPrefs.Save();
 
@@ -835,7 +835,7 @@ public class GameManager : MonoBehaviour {
 		{
 			RectTransform rt = CanvasFondo.GetComponent<RectTransform>();
 
-			if( controlType == 1 )
+			if( controlType == ControlType.Joystick )
 			{
 				VirtualJoystick js = CanvasFondo.GetComponent<VirtualJoystick>();
 				js.ResetJoystick();
@@ -1222,8 +1222,8 @@ public class GameManager : MonoBehaviour {
 					index = 0;
 					foreach( Transform t in checkPoints )
 					{
-						RectTransform rtPolice = checkPointsMiniMap[ index ].GetComponent<RectTransform>();
-						rtPolice.anchoredPosition = GetPosMiniMap( t.position.x, t.position.z, rtMiniMap );
+						RectTransform rtCheckPoint = checkPointsMiniMap[ index ].GetComponent<RectTransform>();
+						rtCheckPoint.anchoredPosition = GetPosMiniMap( t.position.x, t.position.z, rtMiniMap );
 						index++;
 					}
 				}

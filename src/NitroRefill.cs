@@ -5,8 +5,8 @@ public class NitroRefill : MonoBehaviour {
 
     void Awake()
     {
-        GameObject gameManagerObject = GameObject.Find("car_mds");
-        PlayerCarInstance = gameManagerObject.GetComponent<PlayerCar>();
+        GameObject carObject = GameObject.Find("car_mds");
+        PlayerCarInstance = carObject.GetComponent<PlayerCar>();
     }
 
     void Start() {
