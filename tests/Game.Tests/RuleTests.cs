@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The rules the jobs rest on: street info, turn checks, map loading, unlocks, the police's way.</summary>
+    /// <summary>The rules the game rests on: street info, turn checks, map loading, unlocks, the police's way.</summary>
     public class RuleTests : GameTest
     {
         static Vector3 Above(int row, int col) => new Vector3(1000f + col * 3.815f, 10.05f, 1000f - row * 3.815f);

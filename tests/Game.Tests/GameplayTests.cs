@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>One test a job, through the player's objects, taps, keys and frames.</summary>
-    public class JobTests : GameTest
+    /// <summary>Each feature of the game, played through the player's objects, taps, keys and frames.</summary>
+    public class GameplayTests : GameTest
     {
         [Fact]
         public void FirstStartShowsLevelsChooserAndMusicAndTheChoiceIsKept()
