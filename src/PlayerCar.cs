@@ -318,7 +318,7 @@ public class PlayerCar : MonoBehaviour {
 				
 				// The four direction checks run in sequence and all can fire in one frame; a later
 				// one overwrites the earlier turn setup.
-				if( Input.GetKeyDown(KeyCode.DownArrow) || JoystickVector.y < -0 || GameManagerInstance.swipeDirection == SwipeDirection.Down ) {
+				if( Input.GetKeyDown(KeyCode.DownArrow) || JoystickVector.y < 0 || GameManagerInstance.swipeDirection == SwipeDirection.Down ) {
 					if(direccion != Direccion.Abajo  )
 					{
 						GameManagerInstance.swipeDirection = SwipeDirection.Down;
@@ -344,7 +344,7 @@ public class PlayerCar : MonoBehaviour {
 				
 				
 				
-				if( Input.GetKeyDown(KeyCode.LeftArrow) || JoystickVector.x < -0 || GameManagerInstance.swipeDirection == SwipeDirection.Left) {
+				if( Input.GetKeyDown(KeyCode.LeftArrow) || JoystickVector.x < 0 || GameManagerInstance.swipeDirection == SwipeDirection.Left) {
 					if(direccion != Direccion.Izquierda )
 					{
 						GameManagerInstance.swipeDirection = SwipeDirection.Left;
